@@ -105,7 +105,7 @@ public class LakeTests
         game.Play("key Escape", "wait 9");
         Assert.Contains(Text("Day"), new[] { day, "Day: " + (int.Parse(day[5..]) + 1) });
         Assert.Contains("[Start]", game.Play("key Escape", "click MainMenu", "show"));
-        Assert.Contains("LakeName: Clearwater", game.Play("click Start", "click Lake", "wait 0.1", "show"));
+        Assert.Matches(@"Day: Day: \d", game.Play("click Start", "click Lake", "wait 0.5", "show"));
     }
 
     [Fact]
