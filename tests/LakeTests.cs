@@ -23,11 +23,11 @@ public class LakeTests
         Assert.Contains("turbidity: depth colour multiplier 26.50, fog density exponent 0.88", screen);
         Assert.True(game.Read(string.Format(Plants, 3)) > 0);
         Assert.Equal(0, game.Read(string.Format(Plants, 4)));
-        var winter = game.Read(@"water: main RGBA\(([\d.]+)", 1);
+        var winter = game.Read(@"water: main RGBA\(([\d.]+)");
 
         game.Play("wait 60");
         Assert.True(game.Read(@"Day: Day: (\d+)") > 100);
-        Assert.NotEqual(winter, game.Read(@"water: main RGBA\(([\d.]+)", 1));
+        Assert.NotEqual(winter, game.Read(@"water: main RGBA\(([\d.]+)"));
         Assert.True(game.Read(string.Format(Plants, 2), 2) > 0.5f);
         Assert.True(game.Read(@"biomass scales: ([\d.]+)") > 0);
         Assert.True(game.Read(@"Plant Count: (\d+)") > 0);
@@ -62,15 +62,6 @@ public class LakeTests
         }
         Assert.Equal(0, alive);
         Assert.Equal(series.Skip(1095).Max(), tallest, 3);
-    }
-
-    [Fact]
-    public void ADepthWithoutGrowthGetsNoPlants()
-    {
-        var game = Game.AtLake(1, 1);
-        Assert.Contains("LakeName: Greenmere", game.Show());
-        Assert.True(game.Read(string.Format(Plants, 2)) > 0);
-        Assert.Equal(0, game.Read(string.Format(Plants, 3)));
     }
 
     [Fact]

@@ -20,8 +20,11 @@ namespace UnityEngine
         private Vector3 Min => transform.position + center - size / 2;
         private Vector3 Max => transform.position + center + size / 2;
 
-        internal bool Contains(Vector3 p) =>
-            p.x >= Min.x && p.x <= Max.x && p.y >= Min.y && p.y <= Max.y && p.z >= Min.z && p.z <= Max.z;
+        internal bool Contains(Vector3 p)
+        {
+            var (min, max) = (Min, Max);
+            return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
+        }
 
         // Distance along a ray from outside the box to its surface, if it is hit.
         internal bool Intersect(Vector3 origin, Vector3 direction, out float distance)
