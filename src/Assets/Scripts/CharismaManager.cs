@@ -49,7 +49,7 @@ public class CharismaManager : MonoBehaviour
     private static double[] _waterSurfaceIrradiance;
     private static double[] _waterLevelChange;
 
-    private static double constantValue;
+    private static double _waterLightAttenuation;
 
     private static bool IsOutputCalculated => _charismaOut.wrapped != IntPtr.Zero;
 
@@ -68,7 +68,7 @@ public class CharismaManager : MonoBehaviour
     public static double[] WaterTemperature => _waterTemperature;
     public static double[] WaterSurfaceIrradiance => _waterSurfaceIrradiance;
     public static double[] WaterLevelChange => _waterLevelChange;
-    public static double WaterLightAttenuation => constantValue;
+    public static double WaterLightAttenuation => _waterLightAttenuation;
     
     
     
@@ -239,17 +239,17 @@ public class CharismaManager : MonoBehaviour
 
         CalculateCharisma(lakeIndex, speciesIndex);
 
-        int d = 1;
-        int t = 2;
-        _depthOne = JuliaBase.Instance.MatrixToArray(JuliaBase.Instance.GetFromDimTwo(_charismaOut, d, 1)).AsArray1D<double>();
-        _depthTwo = JuliaBase.Instance.MatrixToArray(JuliaBase.Instance.GetFromDimTwo(_charismaOut, d, 2)).AsArray1D<double>();
-        _depthThree = JuliaBase.Instance.MatrixToArray(JuliaBase.Instance.GetFromDimTwo(_charismaOut, d, 3)).AsArray1D<double>();
-        _depthFour = JuliaBase.Instance.MatrixToArray(JuliaBase.Instance.GetFromDimTwo(_charismaOut, d, 4)).AsArray1D<double>();
+        int depthDataIndex = 1;
+        int waterDataIndex = 2;
+        _depthOne = JuliaBase.Instance.MatrixToArray(JuliaBase.Instance.GetFromDimTwo(_charismaOut, depthDataIndex, 1)).AsArray1D<double>();
+        _depthTwo = JuliaBase.Instance.MatrixToArray(JuliaBase.Instance.GetFromDimTwo(_charismaOut, depthDataIndex, 2)).AsArray1D<double>();
+        _depthThree = JuliaBase.Instance.MatrixToArray(JuliaBase.Instance.GetFromDimTwo(_charismaOut, depthDataIndex, 3)).AsArray1D<double>();
+        _depthFour = JuliaBase.Instance.MatrixToArray(JuliaBase.Instance.GetFromDimTwo(_charismaOut, depthDataIndex, 4)).AsArray1D<double>();
         
-        _waterTemperature = JuliaBase.Instance.GetFromDimTwo(_charismaOut, t, 1).AsArray1D<double>();
-        _waterSurfaceIrradiance = JuliaBase.Instance.GetFromDimTwo(_charismaOut, t, 2).AsArray1D<double>();
-        _waterLevelChange = JuliaBase.Instance.GetFromDimTwo(_charismaOut, t, 3).AsArray1D<double>();
-        constantValue = JuliaBase.Instance.GetFromDimThree(_charismaOut, t, 4, 1).UnboxFloat64;
+        _waterTemperature = JuliaBase.Instance.GetFromDimTwo(_charismaOut, waterDataIndex, 1).AsArray1D<double>();
+        _waterSurfaceIrradiance = JuliaBase.Instance.GetFromDimTwo(_charismaOut, waterDataIndex, 2).AsArray1D<double>();
+        _waterLevelChange = JuliaBase.Instance.GetFromDimTwo(_charismaOut, waterDataIndex, 3).AsArray1D<double>();
+        _waterLightAttenuation = JuliaBase.Instance.GetFromDimThree(_charismaOut, waterDataIndex, 4, 1).UnboxFloat64;
 
         if (_mainMenu != null)
         {
