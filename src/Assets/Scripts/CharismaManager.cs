@@ -21,7 +21,7 @@ public class CharismaManager : MonoBehaviour
 
     private static JuliaFunction _countLakesAndSpecies;
     // contains an MArray (2,1) of Float64
-    private static JuliaPlugin.JuliaBase.JuliaValue _charismaOut;
+    private static JuliaValue _charismaOut;
 
     private static JuliaFunction _charismaUnityFunction;
 
@@ -171,8 +171,7 @@ public class CharismaManager : MonoBehaviour
             {
                 if (lines[l].StartsWith("Name"))
                 {
-                    names[i - 1] = lines[l];
-                    names[i - 1] = names[i - 1].Replace("Name ", "");
+                    names[i - 1] = lines[l].Replace("Name ", "");
                 }
             }
         }

@@ -148,8 +148,7 @@ public class SimulationManager : MonoBehaviour
     /// </summary>
     public void UpdateWaitForDayLength()
     {
-        var pLength = _pauseSimulationManager.PauseMenu.DayLengthSliderValue;
-        _waitForDayLength = new WaitForSeconds(pLength);
+        _waitForDayLength = new WaitForSeconds(_pauseSimulationManager.PauseMenu.DayLengthSliderValue);
     }
     #endregion
 }

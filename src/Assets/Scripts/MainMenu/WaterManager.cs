@@ -259,8 +259,8 @@ public class WaterManager : MonoBehaviour {
         }
 
         // Determine the new values for the turbidity property.
-        var determinedDepthColorMultiplier = Mathf.Lerp(10f, 65f, (float) (waterLightAttenuation));
-        var determinedFogDensityExponent = Mathf.Abs(Mathf.Lerp(-1f, -0.6f, (float) (waterLightAttenuation)));
+        var determinedDepthColorMultiplier = Mathf.Lerp(10f, 65f, (float) waterLightAttenuation);
+        var determinedFogDensityExponent = Mathf.Abs(Mathf.Lerp(-1f, -0.6f, (float) waterLightAttenuation));
 
         // Set the new values of the turbidity property.
         _waterSurfaceTurbidityMaterial.SetFloat(_depthColorMultiplierID, determinedDepthColorMultiplier);

@@ -444,10 +444,8 @@ public class PlantGenerator : MonoBehaviour
     /// <param name="biomass">The biomass amount to use to determine the scaling.</param>
     private float DeterminePlantThicknessScaling(float biomass)
     {
-        var result = Mathf.Lerp(0f, 5f, Mathf.InverseLerp(0,
+        return Mathf.Lerp(0f, 5f, Mathf.InverseLerp(0,
             (float)_individualBiomassMaximumFactor, Mathf.Sqrt(biomass)));
-
-        return result;
     }
 
     /// <summary>
